@@ -1,0 +1,7 @@
+namespace TordeRel.InAppStore
+{
+    public class InAppStorePurchaseInfo
+    {
+        public bool restoredPurchase;
+    }
+}
