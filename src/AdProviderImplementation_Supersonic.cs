@@ -89,7 +89,7 @@ public class AdProviderImplementation_Supersonic : AdProviderImplementationBase 
 		}
 		if( useRewardedVideos ) {
 			SupersonicEvents.onRewardedVideoInitSuccessEvent += _RewardedVideoInitSuccessEvent;
-			SupersonicEvents.onRewardedVideoInitFailEvent += _InterstitialInitFailEvent;
+			SupersonicEvents.onRewardedVideoInitFailEvent += _RewardedVideoInitFailEvent;
 			SupersonicEvents.onVideoAvailabilityChangedEvent += _RewardedVideoAdAvailableEvent;
 			SupersonicEvents.onRewardedVideoAdRewardedEvent += _RewardedVideoAdRewardedEvent;
 		}
@@ -113,7 +113,7 @@ public class AdProviderImplementation_Supersonic : AdProviderImplementationBase 
 		}
 		if( useRewardedVideos ) {
 			SupersonicEvents.onRewardedVideoInitSuccessEvent -= _RewardedVideoInitSuccessEvent;
-			SupersonicEvents.onRewardedVideoInitFailEvent -= _InterstitialInitFailEvent;
+			SupersonicEvents.onRewardedVideoInitFailEvent -= _RewardedVideoInitFailEvent;
 			SupersonicEvents.onVideoAvailabilityChangedEvent -= _RewardedVideoAdAvailableEvent;
 			SupersonicEvents.onRewardedVideoAdRewardedEvent -= _RewardedVideoAdRewardedEvent;
 		}
@@ -257,6 +257,10 @@ public class AdProviderImplementation_Supersonic : AdProviderImplementationBase 
 	protected override bool _HasCachedRewardedVideo( string internalLocationID ) {
 		// Availability comes from the SDK event and ignores the location.
 		return _isRewaredVideoAvailable;
+	}
+
+	private void _RewardedVideoInitFailEvent( SupersonicError error ) {
+		Debug.Log( "Supersonic:_RewardedVideoInitFailEvent: " + error );
 	}
 
 	private void _RewardedVideoInitSuccessEvent(){
