@@ -32,7 +32,7 @@ public class AdProviderImplementation_Supersonic : AdProviderImplementationBase 
 	private bool _isInitialized;
 	private bool _isInterstitialInitialized;
 	private bool _isRewardedVideoInitialized;
-	private bool _isRewaredVideoAvailable;
+	private bool _isRewardedVideoAvailable;
 	/// <summary>
 	/// Holds cache requests made before the SDK finished initialising, for replay in
 	/// _RequestInitialCaching.
@@ -241,7 +241,7 @@ public class AdProviderImplementation_Supersonic : AdProviderImplementationBase 
 	}
 	
 	private void _RewardedVideoAdAvailableEvent( bool isAvailable ) {
-		this._isRewaredVideoAvailable = isAvailable;
+		this._isRewardedVideoAvailable = isAvailable;
 	}
 
 	private void _RewardedVideoAdRewardedEvent( SupersonicPlacement placement ) {
@@ -256,7 +256,7 @@ public class AdProviderImplementation_Supersonic : AdProviderImplementationBase 
 
 	protected override bool _HasCachedRewardedVideo( string internalLocationID ) {
 		// Availability comes from the SDK event and ignores the location.
-		return _isRewaredVideoAvailable;
+		return _isRewardedVideoAvailable;
 	}
 
 	private void _RewardedVideoInitFailEvent( SupersonicError error ) {
